@@ -1,0 +1,25 @@
+using AtolPlugin.App.Models;
+using AtolRestClient.Common.Enums;
+using AtolRestClient.Common.Models;
+
+namespace AtolPlugin.App.Extensions
+{
+    public static class ConfigExtensions
+    {
+        /// <summary>
+        /// Only credentials and group code are passed on. The base URL is fixed.
+        /// </summary>
+        public static ClientConfig GetAtolConfig(this IConfig pluginConfig)
+        {
+            var atolConfig = new ClientConfig
+            {
+                GroupCode = pluginConfig.GroupCode,
+                Login = pluginConfig.Login,
+                Pwd = pluginConfig.Pwd,
+                AtolBaseUrl = "https://online.atol.ru"
+            };
+
+            return atolConfig;
+        }
+    }
+}
