@@ -19,6 +19,11 @@ namespace AtolPlugin
     /// </summary>
     public static class Plugin
     {
+        /// <summary>
+        /// The plug-in's public id, also the key of its data on an order.
+        /// </summary>
+        public const string PubllicId = "Resto.Front.Api.AtolPlugin";
+
         public static void Run(Stack<IDisposable> subscriptions)
         {
             subscriptions.Push(new OrderChangedHandler());

@@ -7,7 +7,8 @@ namespace AtolPlugin.App.Extensions
     public static class ConfigExtensions
     {
         /// <summary>
-        /// Only credentials and group code are passed on. The base URL is fixed.
+        /// Credentials, group code and the FFD version, which selects the receipt format, are passed
+        /// on. The base URL is fixed.
         /// </summary>
         public static ClientConfig GetAtolConfig(this IConfig pluginConfig)
         {
@@ -16,6 +17,7 @@ namespace AtolPlugin.App.Extensions
                 GroupCode = pluginConfig.GroupCode,
                 Login = pluginConfig.Login,
                 Pwd = pluginConfig.Pwd,
+                FFDVersion = pluginConfig.FFDVersion,
                 AtolBaseUrl = "https://online.atol.ru"
             };
 

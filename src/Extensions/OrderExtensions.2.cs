@@ -15,7 +15,7 @@ using AtolPaymentType = AtolRestClient.Common.Enums.PaymentType;
 
 namespace AtolPlugin.App.Extensions
 {
-    public static class OrderExtensions
+    public static partial class OrderExtensions
     {
         /// <summary>
         /// Stores the receipt uuid under the order's own id as key and marks the order processed;
