@@ -34,6 +34,8 @@ namespace AtolPlugin.App.Workers
                 {
                     continue;
                 }
+                // A failed try counts as the last one, so the item waits another hour.
+                item.LastSendDateTime = DateTime.Now;
                 list.Add(item);
             }
             // Re-adding items keeps unsent receipts stored across ticks.

@@ -123,6 +123,7 @@ namespace AtolPlugin.Tests
                 var left = PluginContext.CheckDataQueue.Dequeue();
                 Assert.Equal(unsent.Id, left.OrderId);
                 Assert.IsType<AtolRestClient.ClientV4.Model.SellDataV4>(left.SellData);
+                Assert.True(left.LastSendDateTime > DateTime.Now.AddMinutes(-1));
                 Assert.Null(PluginContext.CheckDataQueue.Peek());
             }
         }
