@@ -170,7 +170,7 @@ namespace AtolRestClient.Common.Models
     /// <summary>
     /// The protocol's timestamp, dd.MM.yyyy HH:mm:ss.
     /// </summary>
-    public class AtolDateTimeConverter : IsoDateTimeConverter
+    internal class AtolDateTimeConverter : IsoDateTimeConverter
     {
         public AtolDateTimeConverter()
         {

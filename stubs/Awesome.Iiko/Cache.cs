@@ -17,7 +17,7 @@ namespace Awesome.Iiko.Cache
         IReadOnlyList<string> Keys { get; }
 
         /// <summary>
-        /// Null when the key is not held or its entry cannot be read.
+        /// Null when the key is not held.
         /// </summary>
         T Get(string key);
 
@@ -102,16 +102,8 @@ namespace Awesome.Iiko.Cache
 
         public T Get(string key)
         {
-            try
-            {
-                var path = PathOf(key);
-                return File.Exists(path) ? JsonConvert.DeserializeObject<T>(File.ReadAllText(path), Settings) : null;
-            }
-            catch (Exception e)
-            {
-                logger?.Error(e, "Cache entry {Key} cannot be read", key);
-                return null;
-            }
+            var path = PathOf(key);
+            return File.Exists(path) ? JsonConvert.DeserializeObject<T>(File.ReadAllText(path), Settings) : null;
         }
 
         public void Set(string key, T value) => File.WriteAllText(PathOf(key), JsonConvert.SerializeObject(value, typeof(T), Settings));
@@ -159,32 +151,23 @@ namespace Awesome.Iiko.Cache
         public T Peek()
         {
             lock (cache)
-                return First().Value;
+            {
+                var first = cache.Keys.FirstOrDefault();
+                return first == null ? null : cache.Get(first);
+            }
         }
 
         public T Dequeue()
         {
             lock (cache)
             {
-                var first = First();
-                if (first.Key != null)
-                    cache.Remove(first.Key);
-                return first.Value;
+                var first = cache.Keys.FirstOrDefault();
+                if (first == null)
+                    return null;
+                var item = cache.Get(first);
+                cache.Remove(first);
+                return item;
             }
-        }
-
-        // An entry that cannot be read is dropped, so it cannot block the ones behind it.
-        private (string Key, T Value) First()
-        {
-            foreach (var key in cache.Keys)
-            {
-                var value = cache.Get(key);
-                if (value != null)
-                    return (key, value);
-                cache.Remove(key);
-            }
-
-            return (null, null);
         }
     }
 }
