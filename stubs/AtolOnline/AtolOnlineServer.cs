@@ -113,7 +113,7 @@ namespace AtolOnline
                 return (200, new JObject { ["error"] = null, ["token"] = token, ["timestamp"] = Now() });
             }
 
-            var sentToken = request.Headers["Token"] ?? request.QueryString["token"];
+            var sentToken = request.Headers["Token"];
             if (sentToken == null || !tokens.Contains(sentToken))
                 return Error(401, 11, "Передан некорректный токен");
             if (path[2] != groupCode)

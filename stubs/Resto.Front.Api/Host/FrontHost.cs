@@ -72,8 +72,6 @@ namespace Resto.Front.Api.Host
 
         public void StornoOrder(Order order) => orderStorned.OnNext(order);
 
-        public void PressButton(string caption) => Buttons.First(b => b.Caption == caption).Action(this, null);
-
         public void PressButtonOnClosedOrder(string caption, IOrder order) =>
             ClosedOrderButtons.First(b => b.Caption == caption).Action(order, this, this);
 
