@@ -56,7 +56,7 @@ namespace ExampleHost
         {
             Id = (Guid)o["id"],
             CustomerIds = o["customer"] == null ? new Guid[0] : new[] { (Guid)o["customer"] },
-            Payments = o["payments"].Select(p => new PaymentItem { Type = host.PaymentTypes.First(t => t.Name == (string)p) }).ToList(),
+            Payments = o["payments"].Select(p => new PaymentItem { Type = host.PaymentTypes.First(t => t.Name == (string)p["type"]), Sum = (decimal)p["sum"] }).ToList(),
             Items = o["items"].Select(ReadItem).ToList()
         };
 

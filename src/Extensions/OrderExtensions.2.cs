@@ -144,10 +144,11 @@ namespace AtolPlugin.App.Extensions
                     PaymentAddress = PluginContext.Config.Address
                 };
 
-                // Only the payment type is mapped for each payment; no amount is set here.
+                // Each payment is mapped with its type and its amount.
                 var payments = order.Payments.Select(p => new Payment
                 {
-                    PaymentType = IikoToAtolConverters.IikoToAtolPaymentTypeConverter(p.Type.Kind)
+                    PaymentType = IikoToAtolConverters.IikoToAtolPaymentTypeConverter(p.Type.Kind),
+                    Sum = p.Sum
                 }).ToList();
 
                 // Any version other than Ffd105 takes the V5 branch below.
@@ -276,7 +277,7 @@ namespace AtolPlugin.App.Extensions
                                     Name = orderServiceItem.Service?.Name ?? string.Empty,
                                     Price = orderServiceItem.Price,
                                     PaymentMethod = AtolRestClient.Common.Enums.PaymentMethod.FullPayment,
-                                    PaymentObject = 3,
+                                    PaymentObject = 4,
                                     Quantity = decimal.One,
                                     Measure = 0,
                                     Sum = orderServiceItem.Price,
@@ -284,18 +285,14 @@ namespace AtolPlugin.App.Extensions
                                 });
                                 break;
                             // A compound item becomes a single position whose price adds the
-                            // component prices, common modifier result sums and the prices of all
-                            // available modifiers. E.g. components 100 + 50 and a 20 modifier give
-                            // a price of 170, times Amount 2 gives a Sum of 340.
+                            // component prices and the result sums of the chosen common modifiers;
+                            // modifiers only on offer are not added. E.g. components 100 + 50 and a
+                            // 20 modifier give a price of 170, times Amount 2 gives a Sum of 340.
                             case IOrderCompoundItem orderCompoundItem:
                                 decimal price = 0;
                                 price += orderCompoundItem.PrimaryComponent?.Price ?? 0m;
                                 price += orderCompoundItem.SecondaryComponent?.Price ?? 0m;
                                 price += orderCompoundItem.CommonModifiers?.Sum(modifier => modifier.ResultSum) ?? 0m;
-                                price += orderCompoundItem.AvailableCommonGroupModifiers?.Sum(modifier => modifier.Items.Sum(childModifer => childModifer.Product?.Price)) ?? 0m;
-                                price += orderCompoundItem.AvailableCommonSimpleModifiers?.Sum(modifier => modifier.Product.Price) ?? 0m;
-                                price += orderCompoundItem.AvailableComponentGroupModifiers?.Sum(modifier => modifier.Items.Sum(childModifer => childModifer.Product?.Price)) ?? 0m;
-                                price += orderCompoundItem.AvailableComponentSimpleModifiers?.Sum(modifier => modifier.Product.Price) ?? 0m;
 
                                 // This position has no Vat set, unlike product and service
                                 // positions.

@@ -44,7 +44,7 @@ namespace AtolPlugin.App.Extensions
                 Name = orderServiceItem.Service?.Name ?? string.Empty,
                 Price = orderServiceItem.Price,
                 PaymentMethod = AtolPaymentMethod.FullPayment,
-                PaymentObject = AtolRestClient.ClientV4.Enums.PaymentObject.Good,
+                PaymentObject = AtolRestClient.ClientV4.Enums.PaymentObject.Service,
                 Quantity = 1m,
                 MeasurementUnit = "шт",
                 Sum = orderServiceItem.ResultSum,

@@ -2,6 +2,7 @@ using AtolPlugin.App.Extensions;
 using AtolRestClient.Common.Models;
 using System;
 using System.Threading;
+using Newtonsoft.Json;
 
 namespace AtolPlugin.App.Helpers
 {
@@ -18,7 +19,16 @@ namespace AtolPlugin.App.Helpers
                     ? PluginContext.AtolClient.RegisterSellRefund(sellData)
                     : PluginContext.AtolClient.RegisterSell(sellData);
 
-                var errorResponse = response?.Content?.GetObjectFromJson<ErrorResponse>();
+                ErrorResponse errorResponse = null;
+                try
+                {
+                    errorResponse = response?.Content?.GetObjectFromJson<ErrorResponse>();
+                }
+                catch (JsonException)
+                {
+                    // A body that is not JSON, such as a proxy's error page, is no ATOL answer:
+                    // the try fails as one without an answer and is logged below with its content.
+                }
 
                 if (response.Data?.Uuid != null)
                 {
@@ -78,7 +88,7 @@ namespace AtolPlugin.App.Helpers
                     PluginContext.Operations.AddErrorMessage($"{response.Data.AtolError.Text}", "Плагин Атол");
                     PluginContext.Logger.Error($"Unknow error: code {response.Data.AtolError.Code}\n{response.Data.AtolError.Text}");
                 }
-                else if (errorResponse != null)
+                else if (errorResponse?.Error != null)
                 {
                     // These codes disable the plugin, but the loop still keeps retrying until
                     // tryCount is reached.

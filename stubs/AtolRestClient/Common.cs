@@ -99,6 +99,9 @@ namespace AtolRestClient.Common.Models
     {
         [JsonProperty("type")]
         public PaymentType PaymentType { get; set; }
+
+        [JsonProperty("sum")]
+        public decimal Sum { get; set; }
     }
 
     public class Vat

@@ -15,7 +15,8 @@ namespace AtolRestClient.ClientV4.Enums
     [JsonConverter(typeof(StringEnumConverter))]
     public enum PaymentObject
     {
-        [EnumMember(Value = "commodity")] Good
+        [EnumMember(Value = "commodity")] Good,
+        [EnumMember(Value = "service")] Service
     }
 
     [JsonConverter(typeof(StringEnumConverter))]

@@ -183,6 +183,8 @@ namespace Resto.Front.Api.Data.Payments
     public interface IPaymentItem
     {
         IPaymentType Type { get; }
+
+        decimal Sum { get; }
     }
 }
 

@@ -5,7 +5,6 @@ using AtolPlugin.App.Models;
 using AtolPlugin.App.Workers;
 using AtolRestClient.Common.Enums;
 using Awesome.Iiko.Cache;
-using Newtonsoft.Json.Linq;
 using Resto.Front.Api.Host;
 using Xunit;
 
@@ -45,17 +44,20 @@ namespace AtolPlugin.Tests
                 var service = new ServiceItem { Service = PluginRun.Product("Доставка", 100), Price = 100, ResultSum = 100, TaxPercent = 20 };
                 var compound = new CompoundItem { PrimaryComponent = PluginRun.Part("Половина А", 110, 10), SecondaryComponent = PluginRun.Part("Половина Б", 220, 10) };
 
-                var order = run.CloseOrder(pizza, service, compound);
+                var order = run.NewOrder(pizza, service, compound);
+                order.Payments = new[] { new PaymentItem { Type = run.Host.PaymentTypes[0], Sum = 480 }, new PaymentItem { Type = run.Host.PaymentTypes[1], Sum = 1000 } };
+                run.Host.CloseOrder(order);
 
                 var stored = Assert.Single(run.Receipts);
                 Assert.Equal(("v4", "sell"), (stored.Version, stored.Operation));
                 var receipt = stored.Document["receipt"];
                 Assert.Equal(new[] { "Пицца", "Сыр", "Доставка", "Половина А", "Половина Б" }, receipt["items"].Select(i => (string)i["name"]));
                 Assert.Equal(new[] { 2m, 2m, 1m, 1m, 1m }, receipt["items"].Select(i => (decimal)i["quantity"]));
+                Assert.Equal("service", (string)receipt["items"][2]["payment_object"]);
                 Assert.All(receipt["items"], i => Assert.Equal("7707654321", (string)i["supplier_info"]["inn"]));
                 Assert.Equal(1480m, (decimal)receipt["total"]);
                 Assert.Equal(new[] { "vat10:30.00", "vat20:191.67" }, receipt["vats"].Select(v => $"{v["type"]}:{(decimal)v["sum"]:0.00}"));
-                Assert.Equal(new[] { 0, 1 }, receipt["payments"].Select(p => (int)p["type"]));
+                Assert.Equal(new[] { (0, 480m), (1, 1000m) }, receipt["payments"].Select(p => ((int)p["type"], (decimal)p["sum"])));
                 Assert.Equal(stored.Uuid, order.GetCheckUuid());
             }
         }
@@ -70,15 +72,17 @@ namespace AtolPlugin.Tests
                     Amount = 2,
                     PrimaryComponent = PluginRun.Part("Половина А", 100),
                     SecondaryComponent = PluginRun.Part("Половина Б", 50),
-                    CommonModifiers = new[] { PluginRun.Part("Соус", 20) }
+                    CommonModifiers = new[] { PluginRun.Part("Соус", 20) },
+                    AvailableCommonSimpleModifiers = new[] { new FixedModifier { Product = PluginRun.Product("Сыр на выбор", 30) } }
                 };
+                var service = new ServiceItem { Service = PluginRun.Product("Доставка", 100), Price = 100, ResultSum = 100, TaxPercent = 20 };
 
-                run.CloseOrder(compound);
+                run.CloseOrder(compound, service);
 
                 var stored = Assert.Single(run.Receipts);
                 Assert.Equal("v5", stored.Version);
-                var position = (JObject)Assert.Single(stored.Document["receipt"]["items"]);
-                Assert.Equal((170m, 340m), ((decimal)position["price"], (decimal)position["sum"]));
+                Assert.Equal(new[] { (170m, 340m, 1), (100m, 100m, 4) },
+                    stored.Document["receipt"]["items"].Select(i => ((decimal)i["price"], (decimal)i["sum"], (int)i["payment_object"])));
             }
         }
 

@@ -2,8 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
 using AtolPlugin.App.Extensions;
 using AtolPlugin.App.Helpers;
+using AtolPlugin.App.Models;
+using AtolPlugin.App.Workers;
 using AtolRestClient.ClientV4.Model;
 using AtolRestClient.Common.Enums;
 using AtolRestClient.Common.Models;
@@ -104,6 +109,37 @@ namespace AtolPlugin.Tests
 
                 Assert.True(RegisterCheckHelper.Register(order.GetSellData(), 1));
                 Assert.Single(run.Receipts);
+            }
+        }
+
+        [Theory]
+        [InlineData("<html><body>502 Bad Gateway</body></html>")]
+        [InlineData("{\"message\":\"Bad Gateway\"}")]
+        public void AnswerThatIsNotAtolsKeepsTheReceiptQueued(string body)
+        {
+            using (var run = new PluginRun())
+            using (var proxy = new HttpListener())
+            {
+                run.Atol.Dispose();
+                proxy.Prefixes.Add(run.Atol.BaseUrl + "/");
+                proxy.Start();
+                new Thread(() =>
+                {
+                    var bytes = Encoding.UTF8.GetBytes(body);
+                    while (true)
+                    {
+                        var context = proxy.GetContext();
+                        context.Response.StatusCode = 502;
+                        context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                        context.Response.Close();
+                    }
+                }) { IsBackground = true }.Start();
+                var order = run.NewOrder(PluginRun.Item("Чай", 100));
+                PluginContext.CheckDataQueue.Enqueue(new CheckData { SellData = order.GetSellData(), LastSendDateTime = DateTime.Now.AddHours(-2) });
+
+                new RegisterCheckWorker(false).Elapsed();
+
+                Assert.Equal(order.Id, PluginContext.CheckDataQueue.Peek().OrderId);
             }
         }
 

@@ -91,6 +91,14 @@ namespace Resto.Front.Api.Host
         public decimal? TaxPercent { get; set; }
     }
 
+    /// <summary>
+    /// A modifier the menu offers for an item, chosen or not.
+    /// </summary>
+    public class FixedModifier : IFixedSimpleModifier
+    {
+        public IProduct Product { get; set; }
+    }
+
     public class CompoundItem : IOrderCompoundItem
     {
         public decimal Amount { get; set; } = 1;
@@ -120,6 +128,8 @@ namespace Resto.Front.Api.Host
     public class PaymentItem : IPaymentItem
     {
         public IPaymentType Type { get; set; }
+
+        public decimal Sum { get; set; }
     }
 
     public class Customer : IClient, IClientEmail
