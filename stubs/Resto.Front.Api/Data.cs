@@ -72,13 +72,7 @@ namespace Resto.Front.Api.Data.Orders
 
         IReadOnlyList<IOrderModifierItem> CommonModifiers { get; }
 
-        IReadOnlyList<IFixedGroupModifier> AvailableCommonGroupModifiers { get; }
-
         IReadOnlyList<IFixedSimpleModifier> AvailableCommonSimpleModifiers { get; }
-
-        IReadOnlyList<IFixedGroupModifier> AvailableComponentGroupModifiers { get; }
-
-        IReadOnlyList<IFixedSimpleModifier> AvailableComponentSimpleModifiers { get; }
     }
 
     public interface IOrderCompoundItemComponent
@@ -101,11 +95,6 @@ namespace Resto.Front.Api.Data.Orders
         decimal ResultSum { get; }
 
         decimal? TaxPercent { get; }
-    }
-
-    public interface IFixedGroupModifier
-    {
-        IReadOnlyList<IFixedChildModifier> Items { get; }
     }
 
     public interface IFixedChildModifier

@@ -109,13 +109,7 @@ namespace Resto.Front.Api.Host
 
         public IReadOnlyList<IOrderModifierItem> CommonModifiers { get; set; } = new List<IOrderModifierItem>();
 
-        public IReadOnlyList<IFixedGroupModifier> AvailableCommonGroupModifiers { get; set; } = new List<IFixedGroupModifier>();
-
         public IReadOnlyList<IFixedSimpleModifier> AvailableCommonSimpleModifiers { get; set; } = new List<IFixedSimpleModifier>();
-
-        public IReadOnlyList<IFixedGroupModifier> AvailableComponentGroupModifiers { get; set; } = new List<IFixedGroupModifier>();
-
-        public IReadOnlyList<IFixedSimpleModifier> AvailableComponentSimpleModifiers { get; set; } = new List<IFixedSimpleModifier>();
     }
 
     public class PaymentTypeInfo : IPaymentType
