@@ -22,7 +22,7 @@ namespace AtolPlugin
         /// <summary>
         /// The plug-in's public id, also the key of its data on an order.
         /// </summary>
-        public const string PubllicId = "Resto.Front.Api.AtolPlugin";
+        public const string PublicId = "Resto.Front.Api.AtolPlugin";
 
         public static void Run(Stack<IDisposable> subscriptions)
         {

@@ -21,12 +21,12 @@ namespace AtolPlugin.App.Extensions
 
             var json = JsonConvert.SerializeObject(data);
 
-            return order.SetExternalData(Plugin.PubllicId, json);
+            return order.SetExternalData(Plugin.PublicId, json);
         }
 
         private static OrderExternalData GetExternalData(IOrder order)
         {
-            var stringData = order.GetExternalData(Plugin.PubllicId);
+            var stringData = order.GetExternalData(Plugin.PublicId);
 
             if (string.IsNullOrEmpty(stringData))
                 return new OrderExternalData();
