@@ -18,7 +18,7 @@ namespace AtolPlugin.App.Extensions
                 Login = pluginConfig.Login,
                 Pwd = pluginConfig.Pwd,
                 FFDVersion = pluginConfig.FFDVersion,
-                AtolBaseUrl = "https://online.atol.ru"
+                AtolBaseUrl = Consts.AtolBaseUrl
             };
 
             return atolConfig;

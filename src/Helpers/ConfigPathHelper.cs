@@ -10,7 +10,7 @@ namespace AtolPlugin.App.Helpers
         public static string GetPath()
         {
             // The file name is fixed, and the folder comes from the POS config directory.
-            return Path.Combine(PluginContext.Integration.GetConfigsDirectoryPath(), "atol_config.json");
+            return Path.Combine(PluginContext.Integration.GetConfigsDirectoryPath(), Consts.ConfigFileName);
         }
     }
 }
