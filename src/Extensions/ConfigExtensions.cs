@@ -12,7 +12,7 @@ namespace AtolPlugin.App.Extensions
         /// </summary>
         public static ClientConfig GetAtolConfig(this IConfig pluginConfig)
         {
-            var atolConfig = new ClientConfig
+            return new ClientConfig
             {
                 GroupCode = pluginConfig.GroupCode,
                 Login = pluginConfig.Login,
@@ -20,8 +20,6 @@ namespace AtolPlugin.App.Extensions
                 FFDVersion = pluginConfig.FFDVersion,
                 AtolBaseUrl = Consts.AtolBaseUrl
             };
-
-            return atolConfig;
         }
     }
 }

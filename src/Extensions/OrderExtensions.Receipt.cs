@@ -107,8 +107,7 @@ namespace AtolPlugin.App.Extensions
             if (order.CustomerIds.Any())
             {
                 var customerId = order.CustomerIds.First();
-                var customer = PluginContext.Operations.GetClientById(customerId);
-                return customer;
+                return PluginContext.Operations.GetClientById(customerId);
             }
 
             return default;
@@ -221,7 +220,7 @@ namespace AtolPlugin.App.Extensions
                     // all positions exist, so modifier and component positions get it too.
                     positions.ForEach(position => position.SupplierInfo = supplierInfo);
 
-                    var sell = new SellDataV4
+                    return new SellDataV4
                     {
                         Receipt = new AtolRestClient.ClientV4.Model.Receipt
                         {
@@ -243,8 +242,6 @@ namespace AtolPlugin.App.Extensions
                         },
                         Timestamp = DateTime.Now
                     };
-
-                    return sell;
                 }
                 else
                 {
@@ -315,7 +312,7 @@ namespace AtolPlugin.App.Extensions
                         }
                     }
 
-                    ISellData sellDataV5 = new SellDataV5
+                    return new SellDataV5
                     {
                         Receipt = new AtolRestClient.ClientV5.Model.Receipt
                         {
@@ -328,8 +325,6 @@ namespace AtolPlugin.App.Extensions
                         ExternalId = isRefund ? $"{order.Id}_refund" : order.Id.ToString(),
                         Timestamp = DateTime.Now
                     };
-
-                    return sellDataV5;
                 }
             }
             catch (Exception e)

@@ -15,9 +15,7 @@ namespace AtolPlugin.App.Helpers
             if (File.Exists(configPath))
             {
                 var configContent = File.ReadAllText(configPath);
-                var config = JsonConvert.DeserializeObject<Config>(configContent);
-
-                return config;
+                return JsonConvert.DeserializeObject<Config>(configContent);
             }
 
             throw new FileNotFoundException($"File {configPath} not exists");

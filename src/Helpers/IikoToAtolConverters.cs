@@ -70,13 +70,11 @@ namespace AtolPlugin.App.Helpers
                         $"{taxPercent}, must be null, 0, 10, 20");
             }
 
-            var vats = new Vat
+            return new Vat
             {
                 VatType = vatType,
                 Sum = tax
             };
-
-            return vats;
         }
 
         /// <summary>
