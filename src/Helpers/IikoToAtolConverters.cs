@@ -28,12 +28,12 @@ namespace AtolPlugin.App.Helpers
         /// </summary>
         internal static int IikoToAtolMeasureConverterV5(string measuringUnitName)
         {
-            if (!Measures.TryGetValue(measuringUnitName, out int converts))
+            if (!Measures.TryGetValue(measuringUnitName, out int measure))
             {
                 return 255;
             }
 
-            return converts;
+            return measure;
         }
 
         /// <summary>

@@ -27,12 +27,12 @@ namespace AtolPlugin.App.Helpers
 
             foreach (Sno item in Enum.GetValues(typeof(Sno)))
             {
-                _snoDictionary.TryGetValue(item, out string tempString);
+                _snoDictionary.TryGetValue(item, out string visibleName);
 
                 result.Add(new SnoModel
                 {
                     Sno = item,
-                    SnoVisibleName = tempString ?? item.ToString()
+                    SnoVisibleName = visibleName ?? item.ToString()
                 });
             }
 

@@ -35,9 +35,9 @@ namespace AtolPlugin.App.UI.Base
         /// </summary>
         protected void Close()
         {
-            var windows = (Window)ViewModel.View;
-            windows.Dispatcher.Invoke(new Action(() => {
-                windows.Close();
+            var window = (Window)ViewModel.View;
+            window.Dispatcher.Invoke(new Action(() => {
+                window.Close();
             }));
         }
 

@@ -61,7 +61,7 @@ namespace AtolPlugin.App.UI.Views
             // Unknown box names fall back to the raw control name as the keyboard title, so
             // renaming a box in XAML also needs a matching case here.
             var name = ((TextBox)sender).Name;
-            var temp = ((TextBox)sender).Text;
+            var text = ((TextBox)sender).Text;
             string title;
             switch (name)
             {
@@ -76,8 +76,8 @@ namespace AtolPlugin.App.UI.Views
 
             // A null result from the keyboard keeps the previous text. Any other value, including
             // an empty string, replaces the text.
-            var res = _viewManager.ShowKeyboard(title, temp, false);
-            ((TextBox)sender).Text = res ?? temp;
+            var res = _viewManager.ShowKeyboard(title, text, false);
+            ((TextBox)sender).Text = res ?? text;
             WindowState = WindowState.Normal;
         }
     }
