@@ -13,10 +13,10 @@ namespace AtolPlugin.App.Helpers
             var vats = new List<Vat>();
 
             // Position sums include VAT. For example, 220 at 10% gives 220 / 110 * 10 = 20.00.
-            var vats10 = positions.Where(position => position.Vat.VatType == VatType.Vat10).Sum(position => position.Sum);
-            if (vats10 > 0)
+            var sum10 = positions.Where(position => position.Vat.VatType == VatType.Vat10).Sum(position => position.Sum);
+            if (sum10 > 0)
             {
-                var vat10 = decimal.Round((vats10 / 110) * 10, 2);
+                var vat10 = decimal.Round((sum10 / 110) * 10, 2);
 
                 vats.Add(new Vat
                 {
@@ -25,10 +25,10 @@ namespace AtolPlugin.App.Helpers
                 });
             }
 
-            var vats20 = positions.Where(position => position.Vat.VatType == VatType.Vat20).Sum(position => position.Sum);
-            if (vats20 > 0)
+            var sum20 = positions.Where(position => position.Vat.VatType == VatType.Vat20).Sum(position => position.Sum);
+            if (sum20 > 0)
             {
-                var vat20 = decimal.Round((vats20 / 120) * 20, 2);
+                var vat20 = decimal.Round((sum20 / 120) * 20, 2);
 
                 vats.Add(new Vat
                 {
