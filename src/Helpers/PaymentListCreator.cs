@@ -12,7 +12,7 @@ namespace AtolPlugin.App.Helpers
             var paymentTypeList = PluginContext.Operations.GetPaymentTypes()
                 .Select(p => new PaymentListItem
                 {
-                    ItemValue = p.Name.ToString()
+                    ItemValue = p.Name
                 }).ToList();
 
             // A null ActivePaymentTypes leaves nothing selected. Names must match exactly.
